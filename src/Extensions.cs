@@ -81,9 +81,8 @@ public static class Extensions
             var invDet = 1 / det;
             var a = (a1.x * d2.y - a1.y * d2.x) * invDet;
             var b = (a1.x * d1.y - a1.y * d1.x) * invDet;
-            // Accepts the hit when either parameter is positive, so only one of the two rays has
-            // to point toward it.
-            if (a > 0 || b > 0)
+            // The hit lies on both rays only when both parameters are positive.
+            if (a > 0 && b > 0)
             {
                 intersection = d1 * a + p1;
                 return true;

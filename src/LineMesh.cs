@@ -45,7 +45,7 @@ public class LineMesh : MonoBehaviour, ISerializationCallbackReceiver
 
             foreach (var line in m_Lines)
             {
-                Destroy(line);
+                Destroy(line.gameObject);
             }
 
             m_Lines = new HyperbolicLine3D[] { };

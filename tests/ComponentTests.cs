@@ -169,6 +169,22 @@ public class ComponentTests
     }
 
     [Test]
+    public void LineMeshSwapsItsMeshAtRunTime()
+    {
+        var lineMesh = AddLineMesh(Program.Cube(0.65f));
+        Host.Play();
+        Host.Frame(0.1f);
+        var triangle = new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(0, 0.5f, 0) } };
+        triangle.SetIndices(new[] { 0, 1, 2 }, MeshTopology.Triangles, 0);
+        lineMesh.mesh = triangle;
+        Host.Frame(0.1f);
+        var children = Host.objects.Where(o => o.transform.parent == lineMesh.transform).ToArray();
+        Assert.That(children.Select(c => c.GetComponent<HyperbolicLine3D>()), Is.EqualTo(lineMesh.lines));
+        Assert.That(lineMesh.lines, Has.Length.EqualTo(3));
+        Assert.That(children.All(c => Points(c.transform).All(p => p.z == 0 && p.magnitude <= 0.5f + 1e-5f)));
+    }
+
+    [Test]
     public void LineMeshLogsWhatItCannotUse()
     {
         AddLineMesh(Program.Cube(0.65f), withPrefab: false);

@@ -184,6 +184,7 @@ public class GeometryTests
         Assert.That(Extensions.GetIntersectionOfRays(new Vector2(0, 0), new Vector2(1, 0), new Vector2(5, -1), new Vector2(0, 1), out point));
         Utilities.AssertVector2AreApproximatelyEqual(new Vector2(5, 0), point);
         Assert.That(Extensions.GetIntersectionOfRays(new Vector2(0, 0), new Vector2(-1, 0), new Vector2(5, 1), new Vector2(0, 1), out _), Is.False, "behind both");
+        Assert.That(Extensions.GetIntersectionOfRays(new Vector2(0, 0), new Vector2(1, 0), new Vector2(5, 1), new Vector2(0, 1), out _), Is.False, "behind the second");
 
         Assert.That(Extensions.GetIntersectionOfLineSegments(new Vector2(0, 0), new Vector2(2, 2), new Vector2(0, 2), new Vector2(2, 0), out point));
         Utilities.AssertVector2AreApproximatelyEqual(new Vector2(1, 1), point);
