@@ -27,9 +27,7 @@ namespace UnityEngine
             }
             s_Playing = quitting = false;
             Time.timeScale = 1;
-            Gizmos.lines.Clear();
-            Gizmos.cubes.Clear();
-            Debug.lines.Clear();
+            ClearDrawings();
         }
 
         /// <summary>Sets a field of a component by name, as the scene file does before play.</summary>
@@ -64,9 +62,7 @@ namespace UnityEngine
         {
             Time.deltaTime = step * Time.timeScale;
             pressed.UnionWith(keys);
-            Gizmos.lines.Clear();
-            Gizmos.cubes.Clear();
-            Debug.lines.Clear();
+            ClearDrawings();
             MonoBehaviour[] starting;
             while ((starting = s_Behaviours.Where(b => !b.started).ToArray()).Length > 0)
             {
@@ -80,6 +76,13 @@ namespace UnityEngine
             Send(s_Behaviours.ToArray(), "OnDrawGizmos");
             pressed.Clear();
             return !quitting;
+        }
+
+        private static void ClearDrawings()
+        {
+            Gizmos.lines.Clear();
+            Gizmos.cubes.Clear();
+            Debug.lines.Clear();
         }
 
         internal static void Register(Component component)
