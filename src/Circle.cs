@@ -245,8 +245,8 @@ public class Circle
     }
 
     /// <summary>
-    /// Writes 0, 1 or 2 intersection points of two circles. Only centers that are too far apart
-    /// give 0; one circle inside the other is not treated as a separate case.
+    /// Writes 0, 1 or 2 intersection points of two circles. Centers that are too far apart, one
+    /// circle inside the other and a shared center give 0.
     /// </summary>
     public int IntersectNonAlloc(Circle circle, Vector2[] intersections)
     {
@@ -255,6 +255,11 @@ public class Circle
         d = f.magnitude;
         // no solution when the distance between the centers exceeds the sum of the radii
         if (d > (radius + circle.radius))
+        {
+            return 0;
+        }
+        // no solution when one circle lies inside the other or both share a center
+        if ((d < Mathf.Abs(radius - circle.radius)) || (d == 0))
         {
             return 0;
         }

@@ -26,9 +26,8 @@ public static class Extensions
         closestPoint = Vector3.zero;
         var w0 = p2 - p1;
         var dot = Vector3.Dot(d1, d2);
-        // Compares the raw dot product with 1, so it detects parallel lines only when d1 and d2
-        // are unit vectors.
-        if (Mathf.Approximately(Mathf.Abs(dot), 1f))
+        // Compares the dot product of the unit directions with 1 to detect parallel lines.
+        if (Mathf.Approximately(Mathf.Abs(Vector3.Dot(d1.normalized, d2.normalized)), 1f))
         {
             return false;
         }

@@ -204,8 +204,8 @@ public class LineMesh : MonoBehaviour, ISerializationCallbackReceiver
             return;
         }
 
-        // If the prefab lacks the component, this returns early and the remaining entries are left
-        // null. Update would then throw on them.
+        // If the prefab lacks the component, this destroys the new object and returns early with
+        // only the lines made so far.
         m_Lines = new HyperbolicLine3D[m_SerializedStartPoints.Length];
 
         for (var i = 0; i < m_SerializedStartPoints.Length; ++i)
@@ -216,6 +216,8 @@ public class LineMesh : MonoBehaviour, ISerializationCallbackReceiver
             if (hyperbolicLine == null)
             {
                 Debug.LogError("Line prefab does not contain a HyperbolicLine3D component.");
+                Destroy(lineGameObject);
+                m_Lines = m_Lines.Take(i).ToArray();
 
                 return;
             }

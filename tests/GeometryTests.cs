@@ -98,6 +98,8 @@ public class GeometryTests
         Utilities.AssertVector2AreApproximatelyEqual(new Vector2(4, 3), points[1]);
         Assert.That(circle.IntersectAlloc(new Circle(new Vector2(10, 0), 5)), Is.EqualTo(new[] { new Vector2(5, 0) }));
         Assert.That(circle.IntersectAlloc(new Circle(new Vector2(11, 0), 5)), Is.Empty);
+        Assert.That(circle.IntersectAlloc(new Circle(new Vector2(1, 0), 2)), Is.Empty, "inside");
+        Assert.That(circle.IntersectAlloc(new Circle(Vector2.zero, 5)), Is.Empty, "same center");
     }
 
     [Test]
