@@ -40,15 +40,15 @@ public static class Extensions
 
         var dd2 = Vector3.Dot(d2, d2);
 
-        var detInverse = dd1 * dd2;
-        if (Mathf.Approximately(detInverse, 0))
+        var squaredLengthProduct = dd1 * dd2;
+        if (Mathf.Approximately(squaredLengthProduct, 0))
         {
             return false;
         }
 
-        var detInverse2 = 1 / (detInverse - dot * dot);
-        var t1 = (-dot * dot2 + dot1 * dd2) * detInverse2;
-        var t2 = (dot * dot1 - dot2 * dd1) * detInverse2;
+        var detInverse = 1 / (squaredLengthProduct - dot * dot);
+        var t1 = (-dot * dot2 + dot1 * dd2) * detInverse;
+        var t2 = (dot * dot1 - dot2 * dd1) * detInverse;
         var l1ClosestPoint = p1 + t1 * d1;
         var l2ClosestPoint = p2 + t2 * d2;
         closestPoint = 0.5f * (l1ClosestPoint + l2ClosestPoint);

@@ -34,7 +34,7 @@ public class Sphere
     /// <param name="line">Line points to create the hyperbolic line between.</param>
     /// <param name="points">Points array to populate with sample points.</param>
     /// <param name="startIndex">Starting index point in the points array to start populating.</param>
-    /// <param name="length">Length of elements to reqrieve and populate into the points array.</param>
+    /// <param name="length">Length of elements to retrieve and populate into the points array.</param>
     public void GetHyperbolicLinePoints(Line3D line, Vector3[] points, int startIndex, int length)
     {
         var linePlane = new Plane(center, line.start, line.end);
@@ -63,7 +63,7 @@ public class Sphere
         // Rotates the plane of the segment onto the XY plane, so the 2D circle routine can work on
         // x and y and drop z.
         var hyperbolicRotation = Quaternion.FromToRotation(linePlane.normal, Vector3.forward);
-        var reverseRotationRotation = Quaternion.Inverse(hyperbolicRotation);
+        var reverseRotation = Quaternion.Inverse(hyperbolicRotation);
         var start = hyperbolicRotation * (offset + line.start);
         var end = hyperbolicRotation * (offset + line.end);
         var projectedCircle = new Circle(Vector2.zero, radius);
@@ -74,7 +74,7 @@ public class Sphere
         {
             // Undoes the rotation and then the centering, which puts the 2D results back in world
             // space.
-            points[i] = (reverseRotationRotation * points[i]) - offset;
+            points[i] = (reverseRotation * points[i]) - offset;
         }
     }
 
@@ -94,17 +94,15 @@ public class Sphere
         invertedPoint = Vector3.zero;
 
         var diffPoint = point - center;
-        // In spite of its name, this holds the distance to the center, not its square. The
-        // comparisons against radius depend on that.
-        var rSquared = diffPoint.magnitude;
+        var distance = diffPoint.magnitude;
 
-        if (rSquared > radius)
+        if (distance > radius)
         {
             return false;
         }
 
         // A point on the sphere inverts to itself.
-        if (Mathf.Approximately(rSquared, radius))
+        if (Mathf.Approximately(distance, radius))
         {
             invertedPoint = point;
 
