@@ -38,12 +38,11 @@ public class Circle
     /// </summary>
     public void GetArcPoints(Vector2 startDirection, Vector2 endDirection, Vector2[] points, int startIndex, int length)
     {
-        var segments = length;
-        // Dividing by segments - 1 makes the last point land on endDirection; with 5 points and 90
+        // Dividing by length - 1 makes the last point land on endDirection; with 5 points and 90
         // degrees, each step is 22.5 degrees.
-        var angle = Vector2.SignedAngle(startDirection, endDirection) / (segments - 1) * Mathf.Deg2Rad;
+        var angle = Vector2.SignedAngle(startDirection, endDirection) / (length - 1) * Mathf.Deg2Rad;
         var d = startDirection;
-        for (int i = 0; i < segments; i++)
+        for (int i = 0; i < length; i++)
         {
             points[i + startIndex] = center + d * radius;
             d = d.Rotate(angle);
@@ -55,10 +54,9 @@ public class Circle
     /// </summary>
     public void GetArcPoints(Vector2 startDirection, Vector2 endDirection, Vector3[] points, int startIndex, int length)
     {
-        var segments = length;
-        var angle = Vector2.SignedAngle(startDirection, endDirection) / (segments - 1) * Mathf.Deg2Rad;
+        var angle = Vector2.SignedAngle(startDirection, endDirection) / (length - 1) * Mathf.Deg2Rad;
         var d = startDirection;
-        for (int i = 0; i < segments; i++)
+        for (int i = 0; i < length; i++)
         {
             points[i + startIndex] = center + d * radius;
             d = d.Rotate(angle);
@@ -75,8 +73,6 @@ public class Circle
         // from p1 and p2.
         var m = 0.5f * (p1 + p2);
         var p1Direction = (p2 - p1).normalized;
-        var d1 = (p1 - center).normalized;
-        var d2 = (p2 - center).normalized;
 
         var p1DirectionNormal = new Vector2(-p1Direction.y, p1Direction.x);
         if (InvertPoint(p1, out var p1Inverted))
@@ -84,12 +80,11 @@ public class Circle
             // The bisector of p1 and its inverse holds every center equidistant from p1 and the
             // inverted point; where it meets the first bisector is the arc's center.
             var mInverted = 0.5f * (p1Inverted + p1);
-            // construct a normal vector which passes through d1
+            // construct a normal to the direction from the center to p1
             var d1Normal = (p1 - center).normalized;
             d1Normal = new Vector2(-d1Normal.y, d1Normal.x);
 
-            var intersection = Vector2.zero;
-            if(Extensions.GetIntersectionOfInfiniteLines(m, p1DirectionNormal, mInverted, d1Normal, out intersection))
+            if(Extensions.GetIntersectionOfInfiniteLines(m, p1DirectionNormal, mInverted, d1Normal, out var intersection))
             {
                 // create arc if radius is below threshold
                 if ((intersection - center).sqrMagnitude < (radius * k_ArcRadialThreshold) * (radius * k_ArcRadialThreshold))
@@ -116,19 +111,16 @@ public class Circle
     {
         var m = 0.5f * (p1 + p2);
         var p1Direction = (p2 - p1).normalized;
-        var d1 = (p1 - center).normalized;
-        var d2 = (p2 - center).normalized;
 
         var p1DirectionNormal = new Vector2(-p1Direction.y, p1Direction.x);
         if (InvertPoint(p1, out var p1Inverted))
         {
             var mInverted = 0.5f * (p1Inverted + p1);
-            // construct a normal vector which passes through d1
+            // construct a normal to the direction from the center to p1
             var d1Normal = (p1 - center).normalized;
             d1Normal = new Vector2(-d1Normal.y, d1Normal.x);
 
-            var intersection = Vector2.zero;
-            if (Extensions.GetIntersectionOfInfiniteLines(m, p1DirectionNormal, mInverted, d1Normal, out intersection))
+            if (Extensions.GetIntersectionOfInfiniteLines(m, p1DirectionNormal, mInverted, d1Normal, out var intersection))
             {
                 // create arc if radius is below threshold
                 if ((intersection - center).sqrMagnitude < (radius * k_ArcRadialThreshold) * (radius * k_ArcRadialThreshold))

@@ -52,7 +52,7 @@ public class HyperbolicLine3D : MonoBehaviour
         }
         TransformLineToWorldSpace();
         var activeDisk = HyperbolicDisk3D.activeDisk;
-        if (HyperbolicDisk3D.activeDisk != null)
+        if (activeDisk != null)
         {
             var numberOfIntersections = activeDisk.sphere.IntersectNonAlloc(line, m_Intersections);
             for (int i = 0; i < numberOfIntersections; i++)

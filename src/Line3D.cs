@@ -25,9 +25,8 @@ public class Line3D
 
     public Line3D()
     {
-        // The Vector2 zero widens to Vector3 with z = 0.
-        start = Vector2.zero;
-        end = Vector2.zero;
+        start = Vector3.zero;
+        end = Vector3.zero;
     }
 
     public Line3D(Vector3 start, Vector3 end)
